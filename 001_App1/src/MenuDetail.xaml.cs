@@ -147,7 +147,7 @@ namespace App1
                         }
                     }
                     };
-                    var productLabel = new Label { Text = Resources.ResourceManager.GetString("product_" + product.name), HorizontalOptions = LayoutOptions.Center };
+                    var productLabel = new Label { Text = Shared.Resx.Resources.ResourceManager.GetString("product_" + product.name), HorizontalOptions = LayoutOptions.Center };
 
                     grid.Children.Add(productImage, x, y);
                     grid.Children.Add(productLabel, x, y + 1);
@@ -190,7 +190,7 @@ namespace App1
             // reads them. Otherwise LoadJSON returns early.
             await CheckIfPropertiesSet();
             LoadJSON();
-            this.Title = Resources.menu_products;
+            this.Title = Shared.Resx.Resources.menu_products;
             //Analytics
             GoogleAnalytics.Current.Tracker.SendView("Products");
         }
@@ -300,7 +300,7 @@ namespace App1
             catch
             {
             	//The item doesn't exist in this language.
-                DisplayAlert(Resources.not_english, Resources.switch_english, Resources.ok);
+                DisplayAlert(Shared.Resx.Resources.not_english, Shared.Resx.Resources.switch_english, Shared.Resx.Resources.ok);
             }
         }
     }

@@ -38,11 +38,11 @@ namespace App1
                 // The item order here is the order the menu shows.
                 MenuItems = new ObservableCollection<MenuMenuItem>()
                 {
-                    new MenuMenuItem { Id = MenuItemType.Products, Title=Resources.menu_products, TargetType = typeof(MenuDetail) },
-                    new MenuMenuItem { Id = MenuItemType.Favourites, Title=Resources.menu_favourites, TargetType = typeof(Favourites) },
-                    new MenuMenuItem { Id = MenuItemType.Settings, Title=Resources.menu_settings, TargetType = typeof(Settings) },
-                    new MenuMenuItem { Id = MenuItemType.Legal, Title=Resources.menu_legal, TargetType = typeof(Legal) },
-                    new MenuMenuItem { Id = MenuItemType.About, Title=Resources.menu_about, TargetType = typeof(About) }
+                    new MenuMenuItem { Id = MenuItemType.Products, Title=Shared.Resx.Resources.menu_products, TargetType = typeof(MenuDetail) },
+                    new MenuMenuItem { Id = MenuItemType.Favourites, Title=Shared.Resx.Resources.menu_favourites, TargetType = typeof(Favourites) },
+                    new MenuMenuItem { Id = MenuItemType.Settings, Title=Shared.Resx.Resources.menu_settings, TargetType = typeof(Settings) },
+                    new MenuMenuItem { Id = MenuItemType.Legal, Title=Shared.Resx.Resources.menu_legal, TargetType = typeof(Legal) },
+                    new MenuMenuItem { Id = MenuItemType.About, Title=Shared.Resx.Resources.menu_about, TargetType = typeof(About) }
                 };
             }
 

@@ -33,7 +33,7 @@ namespace App1.MenuViews
 				// With no sub-steps the list is hidden and only the message shows.
 				this.SubstepsText.IsVisible = false;
 				noSubSteps.IsVisible = true;
-				noSubSteps.Text = Resources.no_action;
+				noSubSteps.Text = Shared.Resx.Resources.no_action;
 			}
 			else
             {
@@ -45,7 +45,7 @@ namespace App1.MenuViews
 
 		private void InitializeContent()
 		{
-			this.ActionTitle.Text = Resources.action;
+			this.ActionTitle.Text = Shared.Resx.Resources.action;
 			this.ActionText.Text = Step.Action;
 			this.SubstepsText.ItemsSource = this.Step.Substeps;
 		}
