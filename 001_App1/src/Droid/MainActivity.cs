@@ -8,7 +8,7 @@ using Android.OS;
 namespace App1.Droid
 {
     [Activity(Label = "SELSALIO Repair Support", Icon = "@drawable/ic_launcher", RoundIcon = "@drawable/ic_round_launcher",
-        Theme = "@style/MyTheme", MainLauncher = false, ConfigurationChanges = ConfigChanges.ScreenSize |
+        Theme = "@style/MyTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize |
             ConfigChanges.Orientation)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {

@@ -59,7 +59,9 @@ namespace App1.Helpers
 
                 await SaveFile("lastDataUpdate", dateString);
 
-                string url = $"http://203.0.113.10:20280/app/{language}";
+                // The data server's address is a setting; without it, the server in production.
+                string server = Environment.GetEnvironmentVariable("REPAIR_SUPPORT_SERVER") ?? "http://203.0.113.10:20280";
+                string url = $"{server}/app/{language}";
 
                 var httpClient = new HttpClient();
 
@@ -82,7 +84,7 @@ namespace App1.Helpers
                         await page.DisplayAlert(Resources.no_language, Resources.language_not_supported, Resources.ok);
                     }
 
-                    HttpResponseMessage fallbackResponse = await httpClient.GetAsync("http://203.0.113.10:20280/app/en");
+                    HttpResponseMessage fallbackResponse = await httpClient.GetAsync($"{server}/app/en");
                     content = await fallbackResponse.Content.ReadAsStringAsync();
 
                     await SaveFile(language, content);
