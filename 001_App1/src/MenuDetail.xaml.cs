@@ -197,12 +197,12 @@ namespace App1
 
         private async System.Threading.Tasks.Task CheckIfPropertiesSet()
         {
-            // This block runs when no language is stored or the stored one differs from the UI
-            // culture's two-letter name. If the UI language is unsupported, "en" is stored and
-            // never matches, so it runs on every appearance.
-            if ((!Helper.PropertySet("language")) || (Application.Current.Properties["language"].ToString() != System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName))
+            var twoLetterISOLanguageName = System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
+            var language = SupportedLanguages.Contains(twoLetterISOLanguageName) ? twoLetterISOLanguageName : "en";
+            // This block runs when no language is stored or the stored one differs from the one
+            // stored below: the UI culture's two-letter name where it has resources, else "en".
+            if ((!Helper.PropertySet("language")) || (Application.Current.Properties["language"].ToString() != language))
             {
-                var twoLetterISOLanguageName = System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
                 // Only entries stored as two-letter names, such as "de", can match here. Specific
                 // names like "de-DE" never do.
                 if (SupportedLanguages.Contains(twoLetterISOLanguageName))

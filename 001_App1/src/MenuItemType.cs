@@ -10,5 +10,6 @@ namespace App1
         public const int Settings = 2;
         public const int Legal = 3;
         public const int About = 4;
+        public const int Feedback = 5;
     }
 }

@@ -41,6 +41,7 @@ namespace App1
                     new MenuMenuItem { Id = MenuItemType.Products, Title=Shared.Resx.Resources.menu_products, TargetType = typeof(MenuDetail) },
                     new MenuMenuItem { Id = MenuItemType.Favourites, Title=Shared.Resx.Resources.menu_favourites, TargetType = typeof(Favourites) },
                     new MenuMenuItem { Id = MenuItemType.Settings, Title=Shared.Resx.Resources.menu_settings, TargetType = typeof(Settings) },
+                    new MenuMenuItem { Id = MenuItemType.Feedback, Title=Shared.Resx.Resources.menu_feedback, TargetType = typeof(Feedback) },
                     new MenuMenuItem { Id = MenuItemType.Legal, Title=Shared.Resx.Resources.menu_legal, TargetType = typeof(Legal) },
                     new MenuMenuItem { Id = MenuItemType.About, Title=Shared.Resx.Resources.menu_about, TargetType = typeof(About) }
                 };

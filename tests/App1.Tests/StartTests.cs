@@ -16,7 +16,7 @@ namespace App1.Tests
             using (var app = AppHarness.Launch(connected: false))
             {
                 var master = (MenuMaster)app.Menu.Master;
-                Assert.Equal(new[] { "Products", "Favourites", "Settings", "Legal", "About" },
+                Assert.Equal(new[] { "Products", "Favourites", "Settings", "Feedback", "Legal", "About" },
                     master.ListView.ItemsSource.Cast<MenuMenuItem>().Select(i => i.Title));
                 Assert.IsType<MenuDetail>(((NavigationPage)app.Menu.Detail).CurrentPage);
                 Assert.Contains("[page] MenuDetail: Products", app.Output.ToString());

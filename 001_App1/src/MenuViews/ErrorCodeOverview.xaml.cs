@@ -206,6 +206,7 @@ namespace App1.MenuViews
                     BackgroundColor = new Color(255, 255, 255, 1),
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
+                frame.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => DisplayStepDetails(this, new ItemTappedEventArgs(null, item))) });
                 // Grid.Children.Add takes the column first and then the row.
                 stepListGrid.Children.Add(frame, colIndex, rowIndex);
 

@@ -171,6 +171,7 @@ namespace App1.MenuViews
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
 
+                stepListCell.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => DisplayStepDetails(this, new ItemTappedEventArgs(null, item))) });
                 // Grid.Children.Add takes the column before the row. y stays 0 as the single
                 // column and x advances the row, so each step gets a row of its own.
                 stepListGrid.Children.Add(stepListCell, y, x);
