@@ -103,11 +103,6 @@ namespace App1.Tests
             return alert;
         }
 
-        public bool HasAlert(string title)
-        {
-            lock (alerts) return alerts.Any(a => a.Title == title);
-        }
-
         public static void WaitFor(Func<bool> condition)
         {
             var end = DateTime.UtcNow.AddSeconds(15);
