@@ -6,7 +6,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using Android.App;
-using Android.OS;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Platform.Android
@@ -16,11 +15,6 @@ namespace Xamarin.Forms.Platform.Android
         public static int TabLayoutResource { get; set; }
 
         public static int ToolbarResource { get; set; }
-
-        protected override void OnCreate(Bundle savedInstanceState)
-        {
-            base.OnCreate(savedInstanceState);
-        }
 
         protected void LoadApplication(Application application)
         {
