@@ -275,12 +275,20 @@ namespace App1
 
             }
 
-            // The folder is fetched again because the first lookup may have failed before the
-            // download.
-            var upstate_folder2 = await FileSystem.Current.LocalStorage.GetFolderAsync("Repair_Support");
-            var upstate_file2 = await upstate_folder2.GetFileAsync(Helper.GetProperty("language") + ".json");
-            var File = await upstate_file2.ReadAllTextAsync();
-            Categories = JsonConvert.DeserializeObject<Categories>(File);
+            try
+            {
+                // The folder is fetched again because the first lookup may have failed before the
+                // download.
+                var upstate_folder2 = await FileSystem.Current.LocalStorage.GetFolderAsync("Repair_Support");
+                var upstate_file2 = await upstate_folder2.GetFileAsync(Helper.GetProperty("language") + ".json");
+                var File = await upstate_file2.ReadAllTextAsync();
+                Categories = JsonConvert.DeserializeObject<Categories>(File);
+            }
+            catch
+            {
+                // Nothing usable was downloaded, so the bundled file is read instead.
+                LoadEmbeddedJSON();
+            }
         }
 
         private void ProductTapped(string product)

@@ -32,6 +32,7 @@ namespace App1.Tests
         public StringWriter Output { get; } = new StringWriter();
         readonly List<AlertArguments> alerts = new List<AlertArguments>();
         readonly TextWriter console = Console.Out;
+        string server;
 
         public static string ServerFile(string language) => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "app", language + ".json"));
 
@@ -45,11 +46,22 @@ namespace App1.Tests
             return $"http://127.0.0.1:{port}";
         }
 
-        public static AppHarness Launch(bool connected, string dataFolder = null)
+        public static AppHarness Launch(bool connected, string dataFolder = null, string server = null)
         {
-            var harness = new AppHarness(dataFolder);
+            var harness = new AppHarness(dataFolder) { server = server ?? ServerAddress };
             harness.Start(connected);
             return harness;
+        }
+
+        /// <summary>
+        /// A fresh data folder whose Repair_Support/en.json, the downloaded data, holds this JSON.
+        /// </summary>
+        public static string DataFolderWith(string json)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "app1-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "Repair_Support"));
+            File.WriteAllText(Path.Combine(folder, "Repair_Support", "en.json"), json);
+            return folder;
         }
 
         AppHarness(string dataFolder)
@@ -63,7 +75,7 @@ namespace App1.Tests
         public void Start(bool connected)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
-            Environment.SetEnvironmentVariable("REPAIR_SUPPORT_SERVER", ServerAddress);
+            Environment.SetEnvironmentVariable("REPAIR_SUPPORT_SERVER", server);
             CrossConnectivity.Current.IsConnected = connected;
             Console.SetOut(TextWriter.Synchronized(Output));
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);

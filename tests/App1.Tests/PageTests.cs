@@ -19,6 +19,13 @@ namespace App1.Tests
     /// </summary>
     public class PageTests
     {
+        /// <summary>
+        /// Downloaded data with an error code and a symptom that have no name, no details and no
+        /// causes.
+        /// </summary>
+        const string Unnamed = "{\"AllCategories\":[{\"IdForCode\":\"WM\",\"ErrorCodes\":[{\"_id\":\"x1\",\"Steps\":[{\"Action\":\"Open the water tap\"}]}],\"NotErrorCodes\":[]},"
+            + "{\"IdForCode\":\"TD\",\"ErrorCodes\":[],\"NotErrorCodes\":[{\"Category\":\"Drying\",\"Symptoms\":[{\"_id\":\"y1\",\"Steps\":[{\"Action\":\"Clean the lint filter\"}]}]}]}]}";
+
         static Image Tile(AppHarness app, string product) =>
             AppHarness.Descendants<Image>(app.Products).Single(i => ((FileImageSource)i.Source).File == product + "_cat_icon.png");
 
@@ -68,9 +75,7 @@ namespace App1.Tests
                 Assert.IsType<CategoryNotErrorCodePage>(app.TopPage);
             }
 
-            var folder = Path.Combine(Path.GetTempPath(), "app1-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(folder, "Repair_Support"));
-            File.WriteAllText(Path.Combine(folder, "Repair_Support", "en.json"), "{\"AllCategories\":[{\"IdForCode\":\"WM\",\"ErrorCodes\":[],\"NotErrorCodes\":[]}]}");
+            var folder = AppHarness.DataFolderWith("{\"AllCategories\":[{\"IdForCode\":\"WM\",\"ErrorCodes\":[],\"NotErrorCodes\":[]}]}");
             using (var app = AppHarness.Launch(connected: true, dataFolder: folder))
             {
                 app.WaitForProducts();
@@ -133,6 +138,13 @@ namespace App1.Tests
                 Assert.Equal(new[] { "dE", "The door is not closed.", "No action needed." }, Texts(overview).Where(t => !string.IsNullOrEmpty(t)));
                 Assert.False(AppHarness.Descendants<Button>(overview).Single(b => b.Text != null).IsVisible);
             }
+
+            using (var app = AppHarness.Launch(connected: true, dataFolder: AppHarness.DataFolderWith(Unnamed)))
+            {
+                app.WaitForProducts();
+                Assert.Equal(new[] { "No name specified", "No details specified", "Possible causes", "Checklist:", "Open the water tap" },
+                    Texts(OpenErrorCode(app, "wm", null)).Where(t => !string.IsNullOrEmpty(t)));
+            }
         }
 
         [Fact]
@@ -154,6 +166,14 @@ namespace App1.Tests
                 AppHarness.WaitFor(() => app.ReadData("errorcode_favourites.json") == "[]");
                 Assert.NotNull(Visible(overview, "notFavorite.png"));
             }
+
+            using (var app = AppHarness.Launch(connected: true, dataFolder: AppHarness.DataFolderWith(Unnamed)))
+            {
+                app.WaitForProducts();
+                Visible(OpenErrorCode(app, "wm", null), "notFavorite.png").SendClicked();
+                AppHarness.WaitFor(() => app.Output.ToString().Contains("[analytics] event Favorite / Added / " + Environment.NewLine));
+                Assert.Equal("x1", JsonConvert.DeserializeObject<List<ErrorCode>>(app.ReadData("errorcode_favourites.json")).Single()._id);
+            }
         }
 
         [Fact]
@@ -168,6 +188,17 @@ namespace App1.Tests
 
                 Assert.Equal(new[] { "Not cold enough", "The inside is warmer than set.", "Possible causes", "• \n", "Door not closed\n", "Checklist:", "Close the door" },
                     Texts(app.TopPage).Where(t => !string.IsNullOrEmpty(t)).Select(t => t.Replace(Environment.NewLine, "\n")));
+            }
+
+            using (var app = AppHarness.Launch(connected: true, dataFolder: AppHarness.DataFolderWith(Unnamed)))
+            {
+                app.WaitForProducts();
+                var groups = Groups(app, "td");
+                Header(groups, 0).SendClicked();
+                AppHarness.TapRow(groups, ((IEnumerable<SymptomGroup>)groups.ItemsSource).Single()[0]);
+
+                Assert.Equal(new[] { "No name specified", "No details specified", "Possible causes", "Checklist:", "Clean the lint filter" },
+                    Texts(Assert.IsType<SymptomOverview>(app.TopPage)).Where(t => !string.IsNullOrEmpty(t)));
             }
         }
 
@@ -256,6 +287,15 @@ namespace App1.Tests
         [Fact]
         public void SettingsShowsTheLastUpdateAndGetsTheLatestDataOnYes()
         {
+            using (var app = AppHarness.Launch(connected: false))
+            {
+                app.WaitForProducts();
+                var settings = OpenMenu(app, "Settings");
+                app.Alert("No internet").SetResult(false);
+                Assert.Null(settings.FindByName<Label>("LastUpdatedData").Text);
+                Assert.False(app.DataExists("lastDataUpdate.json"));
+            }
+
             using (var app = AppHarness.Launch(connected: true))
             {
                 app.WaitForProducts();

@@ -79,6 +79,16 @@ namespace App1.Tests
                 Assert.Contains("[server] GET /app/en", app.Output.ToString());
                 Assert.False(AppHarness.Private<Frame>(app.Products, "activityFrame").IsVisible);
             }
+
+            // A server that cannot be reached: the bundled data is used and the next start tries again.
+            using (var app = AppHarness.Launch(connected: true, server: "http://127.0.0.1:1"))
+            {
+                app.Alert("No internet").SetResult(false);
+                app.WaitForProducts();
+                Assert.Equal(3, WashingMachineCodes(app));
+                Assert.Equal(false, Application.Current.Properties["jsonDownloaded"]);
+                Assert.False(AppHarness.Private<Frame>(app.Products, "activityFrame").IsVisible);
+            }
         }
 
         [Fact]

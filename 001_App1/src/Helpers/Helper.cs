@@ -63,34 +63,45 @@ namespace App1.Helpers
                 string server = Environment.GetEnvironmentVariable("REPAIR_SUPPORT_SERVER") ?? "http://203.0.113.10:20280";
                 string url = $"{server}/app/{language}";
 
-                var httpClient = new HttpClient();
-
-                Uri uri = new Uri(url); //convert your url string to Uri
-                HttpResponseMessage response = await httpClient.GetAsync(uri);
-
-
-                if (response.IsSuccessStatusCode)
+                try
                 {
-                    string content = await response.Content.ReadAsStringAsync();
+                    var httpClient = new HttpClient();
 
-                    await SaveFile(language, content);
-                }
-                else
-                {
-                    string content = await response.Content.ReadAsStringAsync();
+                    Uri uri = new Uri(url); //convert your url string to Uri
+                    HttpResponseMessage response = await httpClient.GetAsync(uri);
 
-                    if (page != null)
+
+                    if (response.IsSuccessStatusCode)
                     {
-                        await page.DisplayAlert(Resources.no_language, Resources.language_not_supported, Resources.ok);
+                        string content = await response.Content.ReadAsStringAsync();
+
+                        await SaveFile(language, content);
+                    }
+                    else
+                    {
+                        string content = await response.Content.ReadAsStringAsync();
+
+                        if (page != null)
+                        {
+                            await page.DisplayAlert(Resources.no_language, Resources.language_not_supported, Resources.ok);
+                        }
+
+                        HttpResponseMessage fallbackResponse = await httpClient.GetAsync($"{server}/app/en");
+                        content = await fallbackResponse.Content.ReadAsStringAsync();
+
+                        await SaveFile(language, content);
                     }
 
-                    HttpResponseMessage fallbackResponse = await httpClient.GetAsync($"{server}/app/en");
-                    content = await fallbackResponse.Content.ReadAsStringAsync();
-
-                    await SaveFile(language, content);
+                    Application.Current.Properties["jsonDownloaded"] = true;
                 }
-
-                Application.Current.Properties["jsonDownloaded"] = true;
+                catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+                {
+                    // The server could not be reached or did not answer in time: nothing was fetched.
+                    if (page != null)
+                    {
+                        await page.DisplayAlert(Resources.no_internet, Resources.no_connection_internet, Resources.ok);
+                    }
+                }
             }
             else
             {

@@ -35,7 +35,7 @@ namespace App1.MenuViews
 		{
 			Symptom symptom = (Symptom)e.Item;
 			Navigation.PushModalAsync(new SymptomOverview(symptom));
-			GoogleAnalytics.Current.Tracker.SendEvent("Troubles", Category.Name.ToString(), symptom.Name.ToString());
+			GoogleAnalytics.Current.Tracker.SendEvent("Troubles", $"{Category.Name}", $"{symptom.Name}");
 		}
 
 		void HeaderTapped(object sender, EventArgs args)

@@ -227,9 +227,9 @@ namespace App1.MenuViews
         void InitializeContent()
         {
             // Causes are listed only if the first cause is not an empty string and at least one
-            // step exists. An empty Causes list gives null, which is not "", so with two steps the
-            // branch is taken and simply adds no bullets.
-            if ((ErrorCode.Causes.FirstOrDefault() != "" && ErrorCode.Steps.ToList().Count > 0))
+            // step exists. An empty or missing Causes list gives null, which is not "", so with two
+            // steps the branch is taken and simply adds no bullets.
+            if ((ErrorCode.Causes?.FirstOrDefault() != "" && ErrorCode.Steps.ToList().Count > 0))
             {
                 foreach (string item in ErrorCode.Causes ?? new List<string>())
                 {
@@ -237,7 +237,7 @@ namespace App1.MenuViews
                     // line. Both labels start with null text, and += on null yields just the
                     // appended text.
                     causeItemLabel.Text += "• " + Environment.NewLine;
-                    causeLabel.Text += string.Format($"{item}") + Environment.NewLine;
+                    causeLabel.Text += string.Format("{0}", item) + Environment.NewLine;
                 }
                 // The support button stays visible only when "phoneNumber" is set and non-empty.
                 if (!Helper.PropertySet("phoneNumber") || Helper.GetProperty("phoneNumber") == "")
@@ -344,7 +344,7 @@ namespace App1.MenuViews
                 notFavorite.IsVisible = true;
 
                 //analytics
-                GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Added", ErrorCode.Name.ToString());
+                GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Added", ErrorCode.Name + "");
             }
         }
 
@@ -384,7 +384,7 @@ namespace App1.MenuViews
             favorite.IsVisible = true;
 
             //analytics
-            GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Removed", ErrorCode.Name.ToString());
+            GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Removed", ErrorCode.Name + "");
         }
     }
 }

@@ -50,9 +50,9 @@ namespace App1.MenuViews
                 foreach (var EC in ErrorCodes)
                 {
                     // Each entry's T9nCode is overwritten with a display label, e.g. Name "E12"
-                    // and T9nCode "ABxyz" give "E12 (ab)". A T9nCode shorter than two characters
-                    // makes Substring throw.
-                    EC.T9nCode = EC.Name + " (" + (EC.T9nCode).Substring(0, 2).ToLower() + ")";
+                    // and T9nCode "ABxyz" give "E12 (ab)". A shorter or missing T9nCode gives what
+                    // it has, down to "E12 ()".
+                    EC.T9nCode = EC.Name + " (" + string.Concat((EC.T9nCode ?? "").Take(2)).ToLower() + ")";
                     Console.WriteLine("######: " + EC.T9nCode);
                 }
                 // Sorting uses the rewritten label, so entries order by Name first.

@@ -78,12 +78,19 @@ namespace App1.MenuViews
 
                 // The Repair_Support folder and its lastDataUpdate.json must exist by now, or
                 // these lookups fail.
-                var folder = await FileSystem.Current.LocalStorage.GetFolderAsync("Repair_Support");
+                try
+                {
+                    var folder = await FileSystem.Current.LocalStorage.GetFolderAsync("Repair_Support");
 
-                var file = await folder.GetFileAsync("lastDataUpdate.json");
+                    var file = await folder.GetFileAsync("lastDataUpdate.json");
 
-                var text = await file.ReadAllTextAsync();
-                LastUpdatedData.Text = "Last updated: " + text;
+                    var text = await file.ReadAllTextAsync();
+                    LastUpdatedData.Text = "Last updated: " + text;
+                }
+                catch
+                {
+                    // Offline, nothing has been downloaded yet, so there is no date to show.
+                }
             }
             else
             {

@@ -216,9 +216,9 @@ namespace App1.MenuViews
         void InitializeContent()
         {
             // Only a first cause that is exactly the empty string, or a symptom with no steps,
-            // switches to the no-action text. An empty cause list gives a null first cause, so it
-            // still takes the upper branch.
-            if (Symptom.Causes.FirstOrDefault() != "" && Symptom.Steps.ToList().Count > 0)
+            // switches to the no-action text. An empty or missing cause list gives a null first
+            // cause, so it still takes the upper branch.
+            if (Symptom.Causes?.FirstOrDefault() != "" && Symptom.Steps.ToList().Count > 0)
             {
                 var list = Symptom.Causes ?? new List<string>();
 
@@ -313,7 +313,7 @@ namespace App1.MenuViews
             // After adding, only the button that removes the favourite is shown.
             favorite.IsVisible = false;
             notFavorite.IsVisible = true;
-            GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Added", this.Symptom.Name.ToString());
+            GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Added", this.Symptom.Name + "");
         }
 
         private async void NotFavourite_Clicked(object sender, EventArgs e)
@@ -324,7 +324,7 @@ namespace App1.MenuViews
             var content = await json.ReadAllTextAsync();
 
             if (content == "[]")
-                Symptoms = new List<Symptom>() { this.Symptom };
+                Symptoms = new List<Symptom>();
             else
             {
                 Symptoms = JsonConvert.DeserializeObject<List<Symptom>>(content);
@@ -337,7 +337,7 @@ namespace App1.MenuViews
             // After removing, only the button that adds the favourite is shown.
             notFavorite.IsVisible = false;
             favorite.IsVisible = true;
-            GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Removed", this.Symptom.Name.ToString());
+            GoogleAnalytics.Current.Tracker.SendEvent("Favorite", "Removed", this.Symptom.Name + "");
         }
     }
 }
