@@ -281,8 +281,8 @@ namespace App1
                 // download.
                 var upstate_folder2 = await FileSystem.Current.LocalStorage.GetFolderAsync("Repair_Support");
                 var upstate_file2 = await upstate_folder2.GetFileAsync(Helper.GetProperty("language") + ".json");
-                var File = await upstate_file2.ReadAllTextAsync();
-                Categories = JsonConvert.DeserializeObject<Categories>(File);
+                var json = await upstate_file2.ReadAllTextAsync();
+                Categories = JsonConvert.DeserializeObject<Categories>(json);
             }
             catch
             {

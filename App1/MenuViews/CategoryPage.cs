@@ -54,10 +54,10 @@ namespace App1.MenuViews
 
         void ShowNotErrorCodeInfo(object sender, ItemTappedEventArgs e)
         {
-            Symptom code = (Symptom)e.Item;
-            Navigation.PushModalAsync(new SymptomOverview(code));
+            Symptom symptom = (Symptom)e.Item;
+            Navigation.PushModalAsync(new SymptomOverview(symptom));
 
-            GoogleAnalytics.Current.Tracker.SendEvent("Troubles", $"{Category.Name}", $"{code.Name}");
+            GoogleAnalytics.Current.Tracker.SendEvent("Troubles", $"{Category.Name}", $"{symptom.Name}");
         }
 
         void HeaderTapped(object sender, EventArgs args)

@@ -48,7 +48,7 @@ namespace App1.MenuViews
             // The XAML page has no content. Content is replaced by the scroll view built below.
             InitializeComponent();
             // Wraps the whole page so long cause and step lists can scroll.
-            ScrollView c = new ScrollView
+            ScrollView scrollView = new ScrollView
             {
                 Orientation = ScrollOrientation.Vertical,
                 Padding = 0,
@@ -217,8 +217,8 @@ namespace App1.MenuViews
             telephoneNumberButton.Clicked += TelephoneNumberButton_Clicked;
             //**************************
             InitializeContent();
-            c.Content = stackLayout;
-            Content = c;
+            scrollView.Content = stackLayout;
+            Content = scrollView;
 
             GoogleAnalytics.Current.Tracker.SendView("ErrorCode Information");
         }
@@ -263,8 +263,8 @@ namespace App1.MenuViews
 
             // OpenIfExists creates the folder on first use. GetFileAsync then expects the
             // favourites file to exist already.
-            var fff = await FileSystem.Current.LocalStorage.CreateFolderAsync("Repair_Support", CreationCollisionOption.OpenIfExists);
-            var jsonFile = await fff.GetFileAsync("errorcode_favourites.json");
+            var folder = await FileSystem.Current.LocalStorage.CreateFolderAsync("Repair_Support", CreationCollisionOption.OpenIfExists);
+            var jsonFile = await folder.GetFileAsync("errorcode_favourites.json");
             var content = await jsonFile.ReadAllTextAsync();
             // A file holding "[]" deserializes to an empty list.
             ErrorCodes = JsonConvert.DeserializeObject<List<ErrorCode>>(content);

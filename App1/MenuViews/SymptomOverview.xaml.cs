@@ -149,8 +149,8 @@ namespace App1.MenuViews
                 stepListGrid.ColumnDefinitions.Add(colDefinition);
             }
 
-            var x = 0;
-            var y = 0;
+            var row = 0;
+            var column = 0;
 
             foreach (var item in Symptom.Steps)
             {
@@ -172,10 +172,10 @@ namespace App1.MenuViews
                 };
 
                 stepListCell.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => DisplayStepDetails(this, new ItemTappedEventArgs(null, item))) });
-                // Grid.Children.Add takes the column before the row. y stays 0 as the single
-                // column and x advances the row, so each step gets a row of its own.
-                stepListGrid.Children.Add(stepListCell, y, x);
-                x = x + 1;
+                // Grid.Children.Add takes the column before the row. The single column stays 0
+                // and the row advances, so each step gets a row of its own.
+                stepListGrid.Children.Add(stepListCell, column, row);
+                row = row + 1;
             }
 
             telephoneNumberButton = new Button
