@@ -175,8 +175,8 @@ namespace App1
             absoluteLayout.Children.Add(grid);
 
             AbsoluteLayout.SetLayoutFlags(activityFrame, AbsoluteLayoutFlags.PositionProportional);
-            // Position is proportional: centered horizontally and 35% down. Size -1 is AutoSize.
-            AbsoluteLayout.SetLayoutBounds(activityFrame, new Rectangle(0.5, 0.35, -1, -1));
+            // Position is proportional: centered horizontally and 35% down.
+            AbsoluteLayout.SetLayoutBounds(activityFrame, new Rectangle(0.5, 0.35, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             absoluteLayout.Children.Add(activityFrame);
 
             scrollView.Content = absoluteLayout;
@@ -214,10 +214,9 @@ namespace App1
                     Application.Current.Properties["language"] = "en";
                 }
 
-                bool useLocal = true;
                 // The stored value is false, so LoadJSON tries the downloaded file whenever the
                 // device is connected.
-                Application.Current.Properties["useLocal"] = !useLocal;
+                Application.Current.Properties["useLocal"] = false;
                 Application.Current.Properties["jsonDownloaded"] = false;
 
                 await Helper.InitializeFiles();
